@@ -3,6 +3,37 @@ namespace DXPSDK;
 using System;
 using System.Runtime.InteropServices;
 
+public enum DXP_ALERT_KIND : int
+{
+    DXP_ALERT_KIND_NONE = 0,            // 경보 종류 없음 (수동 차단 등)
+    DXP_ALERT_KIND_SHORT_WINDOW,        // 짧은 창 — 1분 누적 송신 임계
+    DXP_ALERT_KIND_LONG_WINDOW,         // 긴 창 — 20분 누적 송신 임계
+    DXP_ALERT_KIND_PERSISTENCE          // 지속 송신 — 송신이 발생한 윈도우 수 임계 (DEF_TX_PERSISTENCE_BUCKETS)
+}
+public enum DXP_ALERT_LEVEL : int
+{
+    DXP_ALERT_LEVEL_NONE = 0,           // 임계 미달
+    DXP_ALERT_LEVEL_ALERT,              // 경보 임계 이상
+    DXP_ALERT_LEVEL_BLOCK               // 차단 임계 이상 — BLOCK 규칙 자동 생성
+}
+[StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+public struct DXP_BLOCK_RULE
+{
+    public int Mode;                     // 원격 IP / 로컬 IP / 프로세스 / 도메인 / 위협 태그
+    public byte Direction;               // 0=None 1=Inbound 2=Outbound
+    [MarshalAs(UnmanagedType.I1)]
+    public bool bIpV4;
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+    public byte[] IpAddr;
+
+    public ushort Port;                  // 원격 포트
+    public byte Protocol;                // 규칙 프로토콜. 0=any 6=TCP 17=UDP (IANA 번호, DXP_RXTX_SUMMARY.IpProtocol과 동일)
+
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+    public string wProcessPath;
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 260)]
+    public byte[] cDomainPattern;        // 도메인 차단 패턴. 도메인 모드 이외에는 \0
+}
 public enum DXP_BLOCK_RULE_ACTION : int
 {
     DXP_BLOCK_RULE_ACTION_ADD = 1,      // 규칙 추가
