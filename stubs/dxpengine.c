@@ -97,16 +97,24 @@ enum { ACTION_ADD = 1, ACTION_REMOVE };
 enum { REASON_NONE, REASON_REMOVE, REASON_REMOVE_ALL };
 enum { LOG_BLOCK_RULE = 5 };
 
-/* The tables of records. */
-enum { T_RULE = 1, T_EXCLUSION, T_LOG };
+/* The tables of records; DxpStubFeed takes the codes T_RXTX to T_AUDIT in its Table argument. */
+enum { T_RXTX = 1, T_SESSION, T_DPI, T_LOG, T_RX_TRACKER, T_TX_TRACKER, T_AUDIT, T_RULE, T_EXCLUSION };
 
 /* What a Ready or remove call matches records on, beside their table. */
-enum { M_TYPE = 1, M_DIR = 2 };
+enum { M_TYPE = 1, M_DIR = 2, M_IDENT = 4, M_KEY = 8 };
+
+typedef struct {
+    int table, mask, type, dir;
+    const char *ident;
+    const void *key;
+} FILTER;
 
 typedef struct REC {
     struct REC *next;
     int table, type, dir;
     int64_t id;
+    char ident[260];
+    unsigned char key[12];
     uint32_t size;
     unsigned char data[];
 } REC;
@@ -127,8 +135,8 @@ static intptr_t attached, next_handle = 0x1000;
 static void (*callback)(void *, void *);
 static void *callback_context;
 static int running = 1, filtering, operation_mode, key_given;
-static DXP_TX_SETTINGS tx_settings = { 0, 100, 1000, 50, 500, 500, 2000, 200, 1000, 20, 0 };
-static DXP_RX_SETTINGS rx_settings = { 3, 20, 50 };
+static DXP_TX_SETTINGS tx_settings = { 0, 100, 1000, 50, 500, 500, 2000, 200, 1000, 20, 0 };  /* DXP_TX_DEFAULT */
+static DXP_RX_SETTINGS rx_settings = { 3, 20, 50 };  /* RX_MONITOR_FLAG.ALL and DXP_RX_DEFAULT */
 
 static int64_t filetime_now(void)
 {
@@ -148,22 +156,24 @@ static REC *add_record(int table, int type, int dir, const void *data, uint32_t 
     return *tail = r;
 }
 
-static int matches(const REC *r, int table, int mask, int type, int dir)
+static int matches(const REC *r, const FILTER *f)
 {
-    return r->table == table && (!(mask & M_TYPE) || r->type == type) && (!(mask & M_DIR) || r->dir == dir);
+    return r->table == f->table && (!(f->mask & M_TYPE) || r->type == f->type) && (!(f->mask & M_DIR) || r->dir == f->dir)
+        && (!(f->mask & M_IDENT) || !strncmp(r->ident, f->ident ? f->ident : "", sizeof r->ident - 1))
+        && (!(f->mask & M_KEY) || !memcmp(r->key, f->key, sizeof r->key));
 }
 
-static int ready(intptr_t h, int table, int mask, int type, int dir, uint64_t *pTransaction, uint32_t *pCount)
+static int ready(intptr_t h, FILTER f, uint64_t *pTransaction, uint32_t *pCount)
 {
-    if (bad(h) || !pTransaction || !pCount) return FAIL;
+    if (bad(h) || !pTransaction || !pCount || (f.mask & M_KEY && !f.key)) return FAIL;
     TXN *t = calloc(1, sizeof(TXN));
     for (REC *r = records; r; r = r->next)
-        if (matches(r, table, mask, type, dir)) {
+        if (matches(r, &f)) {
             t->recs = realloc(t->recs, (t->count + 1) * sizeof(REC *));
             t->recs[t->count] = malloc(sizeof(REC) + r->size);
             memcpy(t->recs[t->count++], r, sizeof(REC) + r->size);
         }
-    t->id = next_transaction++; t->table = table; t->next = transactions; transactions = t;
+    t->id = next_transaction++; t->table = f.table; t->next = transactions; transactions = t;
     *pTransaction = t->id; *pCount = t->count;
     return OK;
 }
@@ -196,12 +206,12 @@ static int complete(intptr_t h, uint64_t id, int table)
 }
 
 /* Removes the records that match, or the one with Id id where id is not 0; hook sees each first. */
-static int remove_records(int table, int mask, int type, int dir, int64_t id, REC *(*hook)(REC *, int), int reason)
+static int remove_records(FILTER f, int64_t id, REC *(*hook)(REC *, int), int reason)
 {
     int removed = 0;
     for (REC **p = &records; *p;) {
         REC *r = *p;
-        if (matches(r, table, mask, type, dir) && (!id || r->id == id)) {
+        if (matches(r, &f) && (!id || r->id == id)) {
             if (hook) hook(r, reason);
             *p = r->next; free(r); removed++;
         } else p = &r->next;
@@ -314,6 +324,10 @@ int DxpCommand(intptr_t hDxp, int Code, const void *pIn, uint32_t cbIn, void *pO
     case DCC_TxSettingsQuery: return answer(&tx_settings, sizeof tx_settings, pOut, cbOut, pcbOut);
     case DCC_RxSettingsSet: return take(&rx_settings, sizeof rx_settings, pIn, cbIn);
     case DCC_RxSettingsQuery: return answer(&rx_settings, sizeof rx_settings, pOut, cbOut, pcbOut);
+    case DCC_TrackerReset:
+        remove_records((FILTER){ T_RX_TRACKER }, 0, NULL, 0);
+        remove_records((FILTER){ T_TX_TRACKER }, 0, NULL, 0);
+        return OK;
     default: return FAIL;
     }
 }
@@ -343,7 +357,7 @@ int DxpAddBlockRule(intptr_t hDxp, DXP_BLOCK_RULE_EX *pRuleEx)
 
 int DxpReadyBlockRuleList(intptr_t hDxp, uint64_t *pTransaction, uint32_t *pCount)
 {
-    return ready(hDxp, T_RULE, 0, 0, 0, pTransaction, pCount);
+    return ready(hDxp, (FILTER){ T_RULE }, pTransaction, pCount);
 }
 
 int DxpQueryBlockRuleList(intptr_t hDxp, uint64_t Transaction, uint32_t Index, DXP_BLOCK_RULE_EX *pRuleEx)
@@ -356,13 +370,13 @@ int DxpCompleteBlockRuleList(intptr_t hDxp, uint64_t Transaction) { return compl
 int DxpRemoveBlockRule(intptr_t hDxp, int64_t Id)
 {
     if (bad(hDxp) || !Id) return FAIL;
-    return remove_records(T_RULE, 0, 0, 0, Id, log_rule, REASON_REMOVE) ? OK : FAIL;
+    return remove_records((FILTER){ T_RULE }, Id, log_rule, REASON_REMOVE) ? OK : FAIL;
 }
 
 int DxpRemoveAllBlockRules(intptr_t hDxp)
 {
     if (bad(hDxp)) return FAIL;
-    remove_records(T_RULE, 0, 0, 0, 0, log_rule, REASON_REMOVE_ALL);
+    remove_records((FILTER){ T_RULE }, 0, log_rule, REASON_REMOVE_ALL);
     return OK;
 }
 
@@ -370,7 +384,7 @@ int DxpRemoveAllBlockRules(intptr_t hDxp)
 
 int DxpReadyLog(intptr_t hDxp, int Type, uint64_t *pTransaction, uint32_t *pCount)
 {
-    return ready(hDxp, T_LOG, M_TYPE, Type, 0, pTransaction, pCount);
+    return ready(hDxp, (FILTER){ T_LOG, M_TYPE, Type }, pTransaction, pCount);
 }
 
 int DxpQueryLog(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pLog, uint32_t cbLog)
@@ -392,7 +406,7 @@ int DxpAddExclusion(intptr_t hDxp, DXP_EXCLUSION_ENTRY *pEntry)
 
 int DxpReadyExclusion(intptr_t hDxp, int Kind, uint8_t Direction, uint64_t *pTransaction, uint32_t *pCount)
 {
-    return ready(hDxp, T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction, pTransaction, pCount);
+    return ready(hDxp, (FILTER){ T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction }, pTransaction, pCount);
 }
 
 int DxpQueryExclusion(intptr_t hDxp, uint64_t Transaction, uint32_t Index, DXP_EXCLUSION_ENTRY *pEntry)
@@ -405,12 +419,115 @@ int DxpCompleteExclusion(intptr_t hDxp, uint64_t Transaction) { return complete(
 int DxpRemoveExclusion(intptr_t hDxp, int Kind, uint8_t Direction, int64_t EntryId)
 {
     if (bad(hDxp) || !EntryId) return FAIL;
-    return remove_records(T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction, EntryId, NULL, 0) ? OK : FAIL;
+    return remove_records((FILTER){ T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction }, EntryId, NULL, 0) ? OK : FAIL;
 }
 
 int DxpRemoveAllExclusion(intptr_t hDxp, int Kind, uint8_t Direction)
 {
     if (bad(hDxp)) return FAIL;
-    remove_records(T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction, 0, NULL, 0);
+    remove_records((FILTER){ T_EXCLUSION, M_TYPE | M_DIR, Kind, Direction }, 0, NULL, 0);
     return OK;
 }
+
+/* ---- Recorded data ---- */
+
+/*
+ * The stand-in's own export, with no SDK delegate: it takes the driver's part, appending a copy of
+ * a record to a table (T_RXTX to T_AUDIT above). Summaries and sessions are kept under pcIdentifier,
+ * DPI records under pcIdentifier and the 12-byte DXP_SESSION_KEY at pSessionKey, detection logs
+ * under Type (a DXP_LOG_TYPE), tracker views under Type (the DXP_DETECTOR whose view it is).
+ * Arguments that a table does not use are ignored.
+ */
+int DxpStubFeed(int Table, int Type, const char *pcIdentifier, const void *pSessionKey, const void *pRecord, uint32_t cbRecord)
+{
+    if (Table < T_RXTX || Table > T_AUDIT || !pRecord || !cbRecord || (Table == T_DPI && !pSessionKey)) return FAIL;
+    REC *r = add_record(Table, Type, 0, pRecord, cbRecord);
+    if (Table <= T_DPI && pcIdentifier) strncpy(r->ident, pcIdentifier, sizeof r->ident - 1);
+    if (Table == T_DPI) memcpy(r->key, pSessionKey, sizeof r->key);
+    return OK;
+}
+
+int DxpReadyRxTxList(intptr_t hDxp, uint64_t *pTransaction, uint32_t *pCount)
+{
+    return ready(hDxp, (FILTER){ T_RXTX }, pTransaction, pCount);
+}
+
+int DxpQueryRxTxList(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pSummary)
+{
+    return query(hDxp, Transaction, Index, T_RXTX, pSummary, 0, 0);
+}
+
+int DxpCompleteRxTxList(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_RXTX); }
+
+int DxpRemoveRxTxList(intptr_t hDxp, const char *pcIdentifier)
+{
+    if (bad(hDxp)) return FAIL;
+    return remove_records((FILTER){ T_RXTX, M_IDENT, .ident = pcIdentifier }, 0, NULL, 0) ? OK : FAIL;
+}
+
+int DxpReadySessionList(intptr_t hDxp, uint64_t *pTransaction, const char *pcIdentifier, uint32_t *pCount)
+{
+    return ready(hDxp, (FILTER){ T_SESSION, M_IDENT, .ident = pcIdentifier }, pTransaction, pCount);
+}
+
+int DxpQuerySessionList(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pSessionInfo)
+{
+    return query(hDxp, Transaction, Index, T_SESSION, pSessionInfo, 0, 0);
+}
+
+int DxpCompleteSessionList(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_SESSION); }
+
+int DxpRemoveSessionList(intptr_t hDxp, const char *pcIdentifier)
+{
+    if (bad(hDxp)) return FAIL;
+    return remove_records((FILTER){ T_SESSION, M_IDENT, .ident = pcIdentifier }, 0, NULL, 0) ? OK : FAIL;
+}
+
+int DxpReadyDpiList(intptr_t hDxp, uint64_t *pTransaction, const char *pcIdentifier, const void *pSessionKey, uint32_t *pCount)
+{
+    return ready(hDxp, (FILTER){ T_DPI, M_IDENT | M_KEY, .ident = pcIdentifier, .key = pSessionKey }, pTransaction, pCount);
+}
+
+int DxpQueryDpiList(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pDpiInfo)
+{
+    return query(hDxp, Transaction, Index, T_DPI, pDpiInfo, 0, 0);
+}
+
+int DxpCompleteDpiList(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_DPI); }
+
+int DxpReadyRxTracker(intptr_t hDxp, int Type, uint64_t *pTransaction, uint32_t *pCount)
+{
+    return ready(hDxp, (FILTER){ T_RX_TRACKER, M_TYPE, Type }, pTransaction, pCount);
+}
+
+int DxpQueryRxTracker(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pRecord, uint32_t cbRecord)
+{
+    return query(hDxp, Transaction, Index, T_RX_TRACKER, pRecord, cbRecord, 1);
+}
+
+int DxpCompleteRxTracker(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_RX_TRACKER); }
+
+int DxpReadyTxTracker(intptr_t hDxp, int Type, uint64_t *pTransaction, uint32_t *pCount)
+{
+    return ready(hDxp, (FILTER){ T_TX_TRACKER, M_TYPE, Type }, pTransaction, pCount);
+}
+
+int DxpQueryTxTracker(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pRecord, uint32_t cbRecord)
+{
+    return query(hDxp, Transaction, Index, T_TX_TRACKER, pRecord, cbRecord, 1);
+}
+
+int DxpCompleteTxTracker(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_TX_TRACKER); }
+
+int DxpReadyAudit(intptr_t hDxp, const void *pIn, uint64_t *pTransaction, uint32_t *pCount)
+{
+    (void)pIn;
+    return ready(hDxp, (FILTER){ T_AUDIT }, pTransaction, pCount);
+}
+
+int DxpQueryAudit(intptr_t hDxp, uint64_t Transaction, uint32_t Index, void *pEntry)
+{
+    return query(hDxp, Transaction, Index, T_AUDIT, pEntry, 0, 0);
+}
+
+int DxpCompleteAudit(intptr_t hDxp, uint64_t Transaction) { return complete(hDxp, Transaction, T_AUDIT); }

@@ -11,36 +11,68 @@ using Xunit;
 // The engine's exports bound to the SDK's delegates as a caller binds them, here from the stand-in in stubs/.
 static class E
 {
-    static readonly IntPtr Library = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libdxpengine.so"));
+    // Each delegate field below is bound to the export named Dxp and the field's name.
+    static E()
+    {
+        IntPtr library = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libdxpengine.so"));
+        foreach (var field in typeof(E).GetFields())
+            if (field.FieldType.IsSubclassOf(typeof(Delegate)))
+                field.SetValue(null, Marshal.GetDelegateForFunctionPointer(NativeLibrary.GetExport(library, "Dxp" + field.Name), field.FieldType));
+    }
 
-    public static T Bind<T>(string export) where T : Delegate =>
-        Marshal.GetDelegateForFunctionPointer<T>(NativeLibrary.GetExport(Library, export));
+#pragma warning disable CS0649 // set by the static constructor
+    public static PFN_DXPISINSTALLED IsInstalled;
+    public static PFN_DXPISRUNNING IsRunning;
+    public static PFN_DXPTERMINATE Terminate;
+    public static PFN_DXPGETVERSION GetVersion;
+    public static PFN_DXPATTACH Attach;
+    public static PFN_DXPDETACH Detach;
+    public static PFN_DXPSETLICENSEFILE SetLicenseFile;
+    public static PFN_DXPSETLICENSEKEY SetLicenseKey;
+    public static PFN_DXPENGINECHECK EngineCheck;
+    public static PFN_DXPCOMMAND Command;
+    public static PFN_DXPADDBLOCKRULE AddBlockRule;
+    public static PFN_DXPREADYBLOCKRULELIST ReadyBlockRuleList;
+    public static PFN_DXPQUERYBLOCKRULELIST QueryBlockRuleList;
+    public static PFN_DXPCOMPLETEBLOCKRULELIST CompleteBlockRuleList;
+    public static PFN_DXPREMOVEBLOCKRULE RemoveBlockRule;
+    public static PFN_DXPREMOVEALLBLOCKRULES RemoveAllBlockRules;
+    public static PFN_DXPREADYLOG ReadyLog;
+    public static PFN_DXPQUERYLOG QueryLog;
+    public static PFN_DXPCOMPLETELOG CompleteLog;
+    public static PFN_DXPADDEXCLUSION AddExclusion;
+    public static PFN_DXPREADYEXCLUSION ReadyExclusion;
+    public static PFN_DXPQUERYEXCLUSION QueryExclusion;
+    public static PFN_DXPCOMPLETEEXCLUSION CompleteExclusion;
+    public static PFN_DXPREMOVEEXCLUSION RemoveExclusion;
+    public static PFN_DXPREMOVEALLEXCLUSION RemoveAllExclusion;
 
-    public static readonly PFN_DXPISINSTALLED IsInstalled = Bind<PFN_DXPISINSTALLED>("DxpIsInstalled");
-    public static readonly PFN_DXPISRUNNING IsRunning = Bind<PFN_DXPISRUNNING>("DxpIsRunning");
-    public static readonly PFN_DXPTERMINATE Terminate = Bind<PFN_DXPTERMINATE>("DxpTerminate");
-    public static readonly PFN_DXPGETVERSION GetVersion = Bind<PFN_DXPGETVERSION>("DxpGetVersion");
-    public static readonly PFN_DXPATTACH Attach = Bind<PFN_DXPATTACH>("DxpAttach");
-    public static readonly PFN_DXPDETACH Detach = Bind<PFN_DXPDETACH>("DxpDetach");
-    public static readonly PFN_DXPSETLICENSEFILE SetLicenseFile = Bind<PFN_DXPSETLICENSEFILE>("DxpSetLicenseFile");
-    public static readonly PFN_DXPSETLICENSEKEY SetLicenseKey = Bind<PFN_DXPSETLICENSEKEY>("DxpSetLicenseKey");
-    public static readonly PFN_DXPENGINECHECK EngineCheck = Bind<PFN_DXPENGINECHECK>("DxpEngineCheck");
-    public static readonly PFN_DXPCOMMAND Command = Bind<PFN_DXPCOMMAND>("DxpCommand");
-    public static readonly PFN_DXPADDBLOCKRULE AddBlockRule = Bind<PFN_DXPADDBLOCKRULE>("DxpAddBlockRule");
-    public static readonly PFN_DXPREADYBLOCKRULELIST ReadyBlockRuleList = Bind<PFN_DXPREADYBLOCKRULELIST>("DxpReadyBlockRuleList");
-    public static readonly PFN_DXPQUERYBLOCKRULELIST QueryBlockRuleList = Bind<PFN_DXPQUERYBLOCKRULELIST>("DxpQueryBlockRuleList");
-    public static readonly PFN_DXPCOMPLETEBLOCKRULELIST CompleteBlockRuleList = Bind<PFN_DXPCOMPLETEBLOCKRULELIST>("DxpCompleteBlockRuleList");
-    public static readonly PFN_DXPREMOVEBLOCKRULE RemoveBlockRule = Bind<PFN_DXPREMOVEBLOCKRULE>("DxpRemoveBlockRule");
-    public static readonly PFN_DXPREMOVEALLBLOCKRULES RemoveAllBlockRules = Bind<PFN_DXPREMOVEALLBLOCKRULES>("DxpRemoveAllBlockRules");
-    public static readonly PFN_DXPREADYLOG ReadyLog = Bind<PFN_DXPREADYLOG>("DxpReadyLog");
-    public static readonly PFN_DXPQUERYLOG QueryLog = Bind<PFN_DXPQUERYLOG>("DxpQueryLog");
-    public static readonly PFN_DXPCOMPLETELOG CompleteLog = Bind<PFN_DXPCOMPLETELOG>("DxpCompleteLog");
-    public static readonly PFN_DXPADDEXCLUSION AddExclusion = Bind<PFN_DXPADDEXCLUSION>("DxpAddExclusion");
-    public static readonly PFN_DXPREADYEXCLUSION ReadyExclusion = Bind<PFN_DXPREADYEXCLUSION>("DxpReadyExclusion");
-    public static readonly PFN_DXPQUERYEXCLUSION QueryExclusion = Bind<PFN_DXPQUERYEXCLUSION>("DxpQueryExclusion");
-    public static readonly PFN_DXPCOMPLETEEXCLUSION CompleteExclusion = Bind<PFN_DXPCOMPLETEEXCLUSION>("DxpCompleteExclusion");
-    public static readonly PFN_DXPREMOVEEXCLUSION RemoveExclusion = Bind<PFN_DXPREMOVEEXCLUSION>("DxpRemoveExclusion");
-    public static readonly PFN_DXPREMOVEALLEXCLUSION RemoveAllExclusion = Bind<PFN_DXPREMOVEALLEXCLUSION>("DxpRemoveAllExclusion");
+    public static PFN_DXPREADYRXTXLIST ReadyRxTxList;
+    public static PFN_DXPQUERYRXTXLIST QueryRxTxList;
+    public static PFN_DXPCOMPLETERXTXLIST CompleteRxTxList;
+    public static PFN_DXPREMOVERXTXLIST RemoveRxTxList;
+    public static PFN_DXPREADYSESSIONLIST ReadySessionList;
+    public static PFN_DXPQUERYSESSIONLIST QuerySessionList;
+    public static PFN_DXPCOMPLETESESSIONLIST CompleteSessionList;
+    public static PFN_DXPREMOVESESSIONLIST RemoveSessionList;
+    public static PFN_DXPREADYDPILIST ReadyDpiList;
+    public static PFN_DXPQUERYDPILIST QueryDpiList;
+    public static PFN_DXPCOMPLETEDPILIST CompleteDpiList;
+    public static PFN_DXPREADYRXTRACKER ReadyRxTracker;
+    public static PFN_DXPQUERYRXTRACKER QueryRxTracker;
+    public static PFN_DXPCOMPLETERXTRACKER CompleteRxTracker;
+    public static PFN_DXPREADYTXTRACKER ReadyTxTracker;
+    public static PFN_DXPQUERYTXTRACKER QueryTxTracker;
+    public static PFN_DXPCOMPLETETXTRACKER CompleteTxTracker;
+    public static PFN_DXPREADYAUDIT ReadyAudit;
+    public static PFN_DXPQUERYAUDIT QueryAudit;
+    public static PFN_DXPCOMPLETEAUDIT CompleteAudit;
+
+    // The stand-in's own export, which takes the driver's part: it appends a copy of a record to one table.
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate int PFN_STUBFEED(int Table, int Type, [MarshalAs(UnmanagedType.LPStr)] string pcIdentifier, IntPtr pSessionKey, IntPtr pRecord, uint cbRecord);
+    public static PFN_STUBFEED StubFeed;
+#pragma warning restore CS0649
 
     // Marshals value into native memory, makes the call with its address, and reads it back.
     public static int Call<T>(ref T value, Func<IntPtr, int> call) where T : struct
@@ -68,6 +100,12 @@ static class E
         }
         Assert.Equal(0, complete(tx));
         return list;
+    }
+
+    public static void AssertFields<T>(T expected, T actual)
+    {
+        foreach (var field in typeof(T).GetFields())
+            Assert.Equal(field.GetValue(expected), field.GetValue(actual));
     }
 }
 
