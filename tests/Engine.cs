@@ -74,6 +74,8 @@ static class E
     public static PFN_STUBFEED StubFeed;
 #pragma warning restore CS0649
 
+    public static uint SizeOf<T>() => (uint)Marshal.SizeOf<T>();
+
     // Marshals value into native memory, makes the call with its address, and reads it back.
     public static int Call<T>(ref T value, Func<IntPtr, int> call) where T : struct
     {
