@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using DXPSDK;
 using Xunit;
@@ -73,6 +74,9 @@ static class E
     public delegate int PFN_STUBFEED(int Table, int Type, [MarshalAs(UnmanagedType.LPStr)] string pcIdentifier, IntPtr pSessionKey, IntPtr pRecord, uint cbRecord);
     public static PFN_STUBFEED StubFeed;
 #pragma warning restore CS0649
+
+    // An address's bytes in the 16-byte field that holds both families.
+    public static byte[] Ip(params byte[] bytes) => bytes.Concat(new byte[16 - bytes.Length]).ToArray();
 
     public static uint SizeOf<T>() => (uint)Marshal.SizeOf<T>();
 
