@@ -10,13 +10,13 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The engine's exports bound to the SDK's delegates as a caller binds them, here from the stand-in in stubs/.
-static class E
+static class Engine
 {
     // Each delegate field below is bound to the export named Dxp and the field's name.
-    static E()
+    static Engine()
     {
         IntPtr library = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libdxpengine.so"));
-        foreach (var field in typeof(E).GetFields())
+        foreach (var field in typeof(Engine).GetFields())
             if (field.FieldType.IsSubclassOf(typeof(Delegate)))
                 field.SetValue(null, Marshal.GetDelegateForFunctionPointer(NativeLibrary.GetExport(library, "Dxp" + field.Name), field.FieldType));
     }
@@ -125,8 +125,8 @@ public abstract class EngineSession : IDisposable
     protected EngineSession()
     {
         Callback = (message, context) => Messages.Add(Marshal.PtrToStructure<DXP_BLOCK_RULE_MSG>(message));
-        Assert.Equal(0, E.Attach(ref h, 0, Callback, IntPtr.Zero));
+        Assert.Equal(0, Engine.Attach(ref h, 0, Callback, IntPtr.Zero));
     }
 
-    public void Dispose() => E.Detach(h);
+    public void Dispose() => Engine.Detach(h);
 }
