@@ -47,7 +47,7 @@ foreach (var arg in args)
     byte[] address = IPAddress.Parse(arg).GetAddressBytes();
     var rule = new DXP_BLOCK_RULE_EX
     {
-        Rule = new DXP_BLOCK_RULE { Mode = 0, Direction = 2, bIpV4 = address.Length == 4, IpAddr = address.Concat(new byte[16]).Take(16).ToArray() }, // Mode 0: 원격 IP, Direction 2: Outbound
+        Rule = new DXP_BLOCK_RULE { Mode = 0, Direction = 2, bIpV4 = address.Length == Sizes.IPV4, IpAddr = address.Concat(new byte[Sizes.IPV6]).Take(Sizes.IPV6).ToArray() }, // Mode 0: 원격 IP, Direction 2: Outbound
         Detector = DXP_DETECTOR.DXP_DETECTOR_USER,
     };
     Check(Call(ref rule, p => addBlockRule(h, p)), "add block rule");
@@ -107,4 +107,4 @@ static void Check(int status, string what)
     if (status != 0) throw new InvalidOperationException($"{what} failed: status {status}");
 }
 
-static IPAddress Address(bool isV4, byte[] bytes) => new(isV4 ? bytes[..4] : bytes);
+static IPAddress Address(bool isV4, byte[] bytes) => new(isV4 ? bytes[..Sizes.IPV4] : bytes);

@@ -76,7 +76,7 @@ static class Engine
 #pragma warning restore CS0649
 
     // An address's bytes in the 16-byte field that holds both families.
-    public static byte[] Ip(params byte[] bytes) => bytes.Concat(new byte[16 - bytes.Length]).ToArray();
+    public static byte[] Ip(params byte[] bytes) => bytes.Concat(new byte[Sizes.IPV6 - bytes.Length]).ToArray();
 
     public static uint SizeOf<T>() => (uint)Marshal.SizeOf<T>();
 
